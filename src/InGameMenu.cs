@@ -28,7 +28,7 @@ namespace AssemblyLine {
 			int Height = 300;
 			for (int i = 0; i < 4; i++) {
 				// Centres each label on x = 640; a label 200 pixels wide starts at 540.
-				int Pos = 640 - (int)(Menu.ItemFont.MeasureString(InGameMenu.Items[i]).X/2);
+				int Pos = 640 - (int)(ItemFont.MeasureString(InGameMenu.Items[i]).X/2);
 				AddItem(InGameMenu.Names[i], InGameMenu.Items[i], InGameMenu.Up[i], InGameMenu.Down[i], "", "", Pos, Height);
 				Height += 35;
 			}

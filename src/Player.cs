@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using EasyStorage;
-using AssemblyLine.Managers;
+using Managers;
 using System.Text;
 using System.IO;
 
@@ -163,7 +163,7 @@ namespace AssemblyLine
             waitingForGuide = false;
             name.Length = 0;
             
-            Gamer = GetGamer(AssemblyLine.Managers.ScreenManager.inputManager.CurrentPlayer);
+            Gamer = GetGamer(ScreenManager.inputManager.CurrentPlayer);
             // This is set on every path that gets past the Guide check, even when the same gamer
             // signs in again.
             changed = true;
@@ -194,7 +194,7 @@ namespace AssemblyLine
             // Load and the level files all do nothing for them.
             if (showSelector && !isTrial)
             {
-                psd = new PlayerSaveDevice(AssemblyLine.Managers.ScreenManager.inputManager.CurrentPlayer);
+                psd = new PlayerSaveDevice(ScreenManager.inputManager.CurrentPlayer);
                 ScreenManager.game.Components.Add(psd);
                 // Forcing the response makes the device selector come back instead of leaving the
                 // player without storage.

@@ -57,7 +57,7 @@ namespace AssemblyLine
             // import the basic assembly line demo stuff.
             assembly = new Assembly();
             assembly.Position = new Vector2(280, 148);
-            assembly.LoadMachine("Content\\Levels\\Machines\\Start.mac");
+            assembly.LoadMachine("Content/Levels/Machines/Start.mac");
         }
 
         public override void Update(GameTime gameTime)
