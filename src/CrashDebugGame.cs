@@ -34,7 +34,7 @@ namespace AssemblyLine
             // Back on any of the four controllers exits, since the crash may have happened before
             // a player was chosen.
             for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
-                if (GamePad.GetState(p).Buttons.Back == ButtonState.Pressed)
+                if ((p == PlayerIndex.One ? Managers.PadStandIn.GetState() : GamePad.GetState(p)).Buttons.Back == ButtonState.Pressed)
                     Exit();
             
             base.Update(gameTime);

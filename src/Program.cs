@@ -28,6 +28,10 @@ namespace AssemblyLine
             }
             catch (Exception ex)
             {
+                // MonoGame deletes the first game's GL context only when the next device starts, after
+                // SDL has closed the X display it belonged to, which crashes Mesa; it is dropped here.
+                ((System.Collections.Generic.List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
                 using (CrashDebugGame game = new CrashDebugGame(ex))
                 {
                     game.Run();
