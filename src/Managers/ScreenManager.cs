@@ -19,7 +19,7 @@ namespace Managers
         /// </summary>
         public static bool AllowRemovals = true;
 
-        static List<Screen> screens = new List<Screen>();
+        internal static List<Screen> screens = new List<Screen>();
 
         public static void Initialize(GraphicsDevice device, InputManager input, Game theGame)
         {
