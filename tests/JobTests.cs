@@ -377,7 +377,7 @@ namespace AssemblyLine.Tests
             using (Process game = Process.Start(start))
             {
                 Assert.False(game.WaitForExit(5000));
-                Process.Start("bash", "-c \"w=$(xdotool search --sync --pid " + game.Id + " | tail -1); xdotool windowfocus $w; xdotool keydown Escape; sleep 0.3; xdotool keyup Escape\"").WaitForExit();
+                Process.Start("bash", "-c \"w=$(timeout 10 xdotool search --sync --pid " + game.Id + " | tail -1); xdotool windowfocus $w; xdotool keydown Escape; sleep 0.3; xdotool keyup Escape\"").WaitForExit();
                 Assert.True(game.WaitForExit(10000));
                 Assert.Equal(0, game.ExitCode);
             }
