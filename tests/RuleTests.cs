@@ -145,7 +145,7 @@ namespace AssemblyLine.Tests
         }
 
         [Fact]
-        public void ShippedLevelsUseOnlyUnlockedMachinesAndUnlocksCoverEveryLabel() => Run(() =>
+        public void UnlocksCoverEveryLabelAndEveryShippedLevelExists() => Run(() =>
         {
             Player.Initialize();
             string[] labels = Field<string[]>(new Machine(null), "MachineText");
