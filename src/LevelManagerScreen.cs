@@ -279,6 +279,11 @@ namespace AssemblyLine
             AssemblyLineGame game = (AssemblyLineGame)ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
 
+            // The previews are drawn into their render targets before the clear, since switching
+            // back to the back buffer discards what was drawn on it.
+            Texture2D desiredPic = assembly.GetDesiredFront();
+            Texture2D currentPic = assembly.GetDesiredBack();
+
             game.GraphicsDevice.Clear(Color.BlanchedAlmond);
 
             Vector2 pos = new Vector2(128.0f, 136.0f);
@@ -291,9 +296,6 @@ namespace AssemblyLine
 
             int i = 0;
             int l = UpperLeft;
-
-            Texture2D desiredPic = assembly.GetDesiredFront();
-            Texture2D currentPic = assembly.GetDesiredBack();
 
             spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
 
