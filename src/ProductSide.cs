@@ -31,6 +31,10 @@ namespace AssemblyLine
         Machine.PaintColor paint = Machine.PaintColor.None;
 
         const int RingRadius = 40;
+        /// <summary>
+        /// A triangle's pictures at 45, 135, 225 and 315 degrees.
+        /// </summary>
+        static readonly string[] TriangleBetween = { "TriTopRight", "TriBottomRight", "TriBottomLeft", "TriTopLeft" };
 
         public ProductSide()
         {
@@ -310,14 +314,13 @@ namespace AssemblyLine
                         pic = PictureManager.GetPicture(turn % 2 == 0 ? "SquarePunch" : "RotSquarePunch");
                         break;
                     case HoleShape.Triangle:
-                        string[] between = { "TriTopRight", "TriBottomRight", "TriBottomLeft", "TriTopLeft" };
                         if (turn % 2 == 0)
                         {
                             pic = PictureManager.GetPicture("TrianglePunch");
                             rotation = turn / 2 * MathHelper.PiOver2;
                         }
                         else
-                            pic = PictureManager.GetPicture(between[turn / 2]);
+                            pic = PictureManager.GetPicture(TriangleBetween[turn / 2]);
                         break;
                     default:
                         pic = PictureManager.GetPicture("CirclePunch");
