@@ -292,7 +292,11 @@ namespace AssemblyLine.Tests
         {
             WriteLevel("Assembly Line", "101.Level", Punched(1));
             WriteLevel("Assembly Line", "102.Level", Punched(2));
-            Choose(ToMainMenuBought(5), "Play");
+            Assert.Equal("Play", ToMainMenuBought(5).SelectedItem.Name);
+            // One frame with A down: the worker may finish before the next frame takes the screen off.
+            PadStandIn.Hold(Buttons.A);
+            Frames(1);
+            PadStandIn.Release(Buttons.A);
             Active<UpdatingScreen>();
             Until(() => Top is LevelSelectScreen);
             Frames(1);
