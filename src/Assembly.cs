@@ -192,7 +192,7 @@ namespace AssemblyLine
             try
             {
                 int count;
-                StreamReader reader = new StreamReader(machineFile);
+                using StreamReader reader = new StreamReader(machineFile);
 
                 count = int.Parse(reader.ReadLine());
                 // The file gives a count of machines, which must be at most 12 or indexing throws.
@@ -266,7 +266,7 @@ namespace AssemblyLine
         {
             try
             {
-                StreamReader reader = new StreamReader(levelFile);
+                using StreamReader reader = new StreamReader(levelFile);
                 desired.Read(reader);
                 reader.Close();
                 return true;

@@ -18,8 +18,7 @@ namespace AssemblyLine
         private float showmilliseconds = 10;
         public float ShowMilliseconds
         {
-            // Remaining fade time, scaled by the current opacity. Dividing 100 by it in Update
-            // makes the fade speed up as opacity falls.
+            // Remaining fade time, scaled by the current opacity.
             get { return showmilliseconds / 100 * OpacityPercent; }
             set { showmilliseconds = value; Fading = true; }
         }
@@ -67,7 +66,7 @@ namespace AssemblyLine
                 }
                 return;
             }
-            OpacityPercent -= (100 / ShowMilliseconds) * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            OpacityPercent -= (100 / showmilliseconds) * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             if (OpacityPercent <= 0)
             {
                 GoPrevious();

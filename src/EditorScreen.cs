@@ -24,9 +24,8 @@ namespace AssemblyLine
         float showmilliseconds = 3000.0f;
         SpriteFont fnt;
         /// <summary>
-        /// The getter scales the set duration by the current opacity, so each fade step grows as
-        /// opacity falls and the fade speeds up. With 3000 at 100% a 16 ms frame removes about
-        /// 0.53%; at 50% the same frame removes about 1.07%. Setting a value also starts the fade.
+        /// The getter scales the set duration by the current opacity, giving the time left in the
+        /// fade. Setting a value also starts the fade.
         /// </summary>
         public float ShowMilliseconds
         {
@@ -222,21 +221,25 @@ namespace AssemblyLine
                     assembly.Clear();
                 }
 
-                // Any failure while writing is ignored, and the level counter still advances. A
-                // failed save therefore leaves a gap in the numbering instead of retrying the same
-                // number.
+                // The level counter advances only after the level is written. A failed write is
+                // told in a message box, and the same number stays for the next try.
                 if (ScreenManager.inputManager.GPPressed(Buttons.Y))
                 {
                     try
                     {
                         Player.WriteLevel(shortLevelFile.ToString(), assembly);
+                        assembly.SelectFirst();
+                        highestLevel++;
+                        levelNum++;
+                        UpdateStrings();
+                        Player.UpdateLocks(levelNum);
                     }
-                    catch { }
-                    assembly.SelectFirst();
-                    highestLevel++;
-                    levelNum++;
-                    UpdateStrings();
-                    Player.UpdateLocks(levelNum);
+                    catch
+                    {
+                        Guide.BeginShowMessageBox(ScreenManager.inputManager.CurrentPlayer, "Save Failed",
+                                                  "The level could not be saved.", new[] { "OK" }, 0,
+                                                  MessageBoxIcon.Error, null, null);
+                    }
                 }
 
                 // The menu is added first and this screen is made inactive. The return stops the
@@ -291,7 +294,7 @@ namespace AssemblyLine
             {
                 // Editor fade-out. When opacity reaches zero, the screen removes itself and makes
                 // the previous screen active and visible again.
-                OpacityPercent -= 100.0f / ShowMilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+                OpacityPercent -= 100.0f / showmilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (OpacityPercent <= 0.0f)
                 {
                     ScreenManager.RemoveScreen(this);
@@ -367,10 +370,10 @@ namespace AssemblyLine
             }
         }
         /// <summary>
-        /// D-pad left moves to the next type value. Drill types cycle 0 to 2. Laser and paint
+        /// D-pad right moves to the next type value. Drill types cycle 0 to 2. Laser and paint
         /// values cycle 1 to 3, so cycling never sets them to 0.
         /// </summary>
-        private void MachineLeft()
+        private void MachineRight()
         {
             int tmpi;
             switch (machines[SelectedMachine].Type)
@@ -401,9 +404,9 @@ namespace AssemblyLine
             }
         }
         /// <summary>
-        /// D-pad right moves to the previous type value, with the same ranges as MachineLeft.
+        /// D-pad left moves to the previous type value, with the same ranges as MachineRight.
         /// </summary>
-        private void MachineRight()
+        private void MachineLeft()
         {
             int tmpi;
             switch (machines[SelectedMachine].Type)

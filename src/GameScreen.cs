@@ -421,10 +421,9 @@ namespace AssemblyLine
             }
             else
             {
-                // The step is 100 / ShowMilliseconds per elapsed millisecond. At 100% with 3000 ms
-                // and a 16 ms frame it removes about 0.53. At 50% the same frame removes about
-                // 1.07, because ShowMilliseconds has halved.
-                OpacityPercent -= (100 / ShowMilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds);
+                // The step is 100 / showmilliseconds per elapsed millisecond, so the fade takes the
+                // set time. With 3000 ms a 16 ms frame removes about 0.53.
+                OpacityPercent -= (100 / showmilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds);
                 if (OpacityPercent <= 0)
                 {
                     // When opacity reaches zero, this screen removes itself and hands activity and
@@ -510,9 +509,9 @@ namespace AssemblyLine
         }
 
         /// <summary>
-        /// Tells the selected machine to go left.
+        /// Tells the selected machine to go right.
         /// </summary>
-        void MachineLeft()
+        void MachineRight()
         {
             int type;
             switch (machines[SelectedMachine].Type)
@@ -556,9 +555,9 @@ namespace AssemblyLine
         }
 
         /// <summary>
-        /// Tells the selected machine to go right.
+        /// Tells the selected machine to go left.
         /// </summary>
-        void MachineRight()
+        void MachineLeft()
         {
             int type;
             switch (machines[SelectedMachine].Type)
@@ -566,7 +565,7 @@ namespace AssemblyLine
                 case Machine.MachineType.Drill:
                     type = (int)machines[SelectedMachine].TypeDrill;
                     type--;
-                    // This is the reverse of MachineLeft, with the same ranges: drill 0..2, and
+                    // This is the reverse of MachineRight, with the same ranges: drill 0..2, and
                     // laser and paint 1..3.
                     if (type < 0)
                     {

@@ -146,7 +146,7 @@ namespace AssemblyLine
 
             Player.Update(gameTime);
             // A sign-out leaves this screen and the one beneath it. Any other profile change
-            // rebuilds the list for the new profile.
+            // rebuilds the list for the new profile, or leaves when that profile has none.
             if (Player.Changed)
             {
                 if (!Player.SignedIn)
@@ -156,6 +156,11 @@ namespace AssemblyLine
                     return;
                 }
                 Initialize();
+                if (!good)
+                {
+                    GoPrevious();
+                    return;
+                }
             }
 
             if (inputManager.GPPressed(Buttons.B))

@@ -51,7 +51,7 @@ namespace AssemblyLine
             MusicManager.NotifyPosition = new Vector2(640.0f, tsa.Bottom - 25);
             if (Fading)
             {
-                OpacityPercent -= 100.0f / ShowMilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+                OpacityPercent -= 100.0f / showmilliseconds * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (OpacityPercent <= 0.0f)
                 {
                     // The start screen is created only after this screen is removed, so the logo

@@ -103,7 +103,9 @@ namespace AssemblyLine
             }
             if (ScreenManager.inputManager.GPPressed(Buttons.Back))
             {
-                Player.Uninitialize();
+                // The player is kept while the menu cannot be left.
+                if (ScreenManager.AllowRemovals)
+                    Player.Uninitialize();
                 MenuCancel();
             }
             base.Update(gameTime);

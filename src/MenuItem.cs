@@ -231,9 +231,8 @@ namespace AssemblyLine
             Color color = new Color();
 
             
-            // An empty text means the entry is drawn as an image. A null text is not equal to ""
-            // and so still goes to DrawString.
-            if (text != "")
+            // An empty or unset text means the entry is drawn as an image.
+            if (!string.IsNullOrEmpty(text))
             {
                 if (selected)
                 {

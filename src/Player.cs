@@ -27,6 +27,10 @@ namespace AssemblyLine
         static SignedInGamer signedGamer;
         static bool signedIn = false;
         static bool isTrial;
+        /// <summary>
+        /// Set when the saved data could not be read, so Save does not write over it with level 1.
+        /// </summary>
+        static bool loadFailed = false;
         public static int HighestLevel
         {
             get { return GameData.HighestLevel; }
@@ -194,6 +198,9 @@ namespace AssemblyLine
             // Load and the level files all do nothing for them.
             if (showSelector && !isTrial)
             {
+                // A device from an earlier Initialize is replaced, not left registered beside it.
+                if (psd != null)
+                    ScreenManager.game.Components.Remove(psd);
                 psd = new PlayerSaveDevice(ScreenManager.inputManager.CurrentPlayer);
                 ScreenManager.game.Components.Add(psd);
                 // Forcing the response makes the device selector come back instead of leaving the
@@ -218,7 +225,7 @@ namespace AssemblyLine
         {
             if (Guide.IsTrialMode)
                 return;
-            if (!signedIn)
+            if (!signedIn || loadFailed)
                 return;
             // This needs psd to be non-null, which a signed-in trial player or showSelector false
             // does not meet.
@@ -247,6 +254,7 @@ namespace AssemblyLine
                 return;
             if (!psd.IsReady)
                 return;
+            loadFailed = false;
             try
             {
                 // A first run writes default data before reading it, so the Load below always has
@@ -263,7 +271,7 @@ namespace AssemblyLine
                                 }
                             });
             }
-            catch { }
+            catch { loadFailed = true; }
 
             // Locks are recomputed even when loading failed, using whatever HighestLevel holds at
             // that point.
@@ -308,16 +316,14 @@ namespace AssemblyLine
                 return;
             if (psd == null)
                 return;
-            try
-            {
-                psd.Save("Assembly Line Level Data", File, (stream) => 
+            // A failed write reaches the caller, which keeps the level number for a retry.
+            psd.Save("Assembly Line Level Data", File, (stream) => 
+                {
+                    using (StreamWriter writer = new StreamWriter(stream))
                     {
-                        using (StreamWriter writer = new StreamWriter(stream))
-                        {
-                            A.SaveLevel(writer);
-                        }
-                    });
-            }catch {}
+                        A.SaveLevel(writer);
+                    }
+                });
         }
 
         public static void WriteLevelDesired(string File, Assembly A)
@@ -548,7 +554,7 @@ namespace AssemblyLine
                 // throws. That exception is caught in Player.Load.
                 string version = reader.ReadLine();
                 if(version.Contains(','))
-                    version.Replace(',', '.');
+                    version = version.Replace(',', '.');
                 float VersionIn = float.Parse(version, System.Globalization.CultureInfo.InvariantCulture);
                 
                 highestLevel = int.Parse(reader.ReadLine());

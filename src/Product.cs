@@ -8,7 +8,9 @@ namespace AssemblyLine
         public static bool operator ==(Product P1, Product P2) 
         {
             // Compares both sides but not which side is facing up, so a flipped plate can equal an
-            // unflipped target. Null operands throw.
+            // unflipped target. A null operand equals only another null.
+            if (P1 is null || P2 is null)
+                return P1 is null && P2 is null;
             return P1.Sides[0] == P2.Sides[0] && P1.Sides[1] == P2.Sides[1]; ;
         }
 

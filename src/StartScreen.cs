@@ -23,8 +23,8 @@ namespace AssemblyLine
         float showmilliseconds = 3000.0f;
         public float ShowMilliseconds
         {
-            // Scales with the remaining opacity. At 50% opacity and 3000 ms this gives 1500, so
-            // the fade step 100/ShowMilliseconds grows as the fade goes on.
+            // Scales with the remaining opacity. At 50% opacity and 3000 ms this gives 1500, the
+            // time left in the fade.
             get { return (showmilliseconds / 100.0f) * OpacityPercent; }
             set
             {
@@ -118,7 +118,7 @@ namespace AssemblyLine
             }
             else
             {
-                OpacityPercent -= (100.0f / ShowMilliseconds) * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+                OpacityPercent -= (100.0f / showmilliseconds) * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (OpacityPercent < 0)
                     OpacityPercent = 0;
 

@@ -64,6 +64,9 @@ namespace AssemblyLine.Tests
         public void Job01_LogoFadesIntoTheStartScreenWithTheDemoLineRunning() => Run(() =>
         {
             Assert.IsType<LogoScreen>(Top);
+            // The logo fades evenly over its 5 s.
+            Frames(60);
+            Assert.IsType<LogoScreen>(Top);
             Until(() => Top is StartScreen);
             Assembly demo = Field<Assembly>(Top, "assembly");
             Assert.Contains(Field<List<Machine>>(demo, "machines"), m => m.Type == Machine.MachineType.Drill);
@@ -90,6 +93,11 @@ namespace AssemblyLine.Tests
             Press(Buttons.DPadUp);
             Press(Buttons.DPadUp);
             Assert.Equal("Exit", menu.SelectedItem.Name);
+            // An entry whose text was never set is drawn as its image.
+            MenuItem picture = new MenuItem(menu) { Image = PictureManager.GetPicture("Plate") };
+            ScreenManager.spriteBatch.Begin();
+            picture.Draw();
+            ScreenManager.spriteBatch.End();
             Press(Buttons.Back);
             Assert.IsType<StartScreen>(Top);
             Assert.Equal("", Player.Name);
@@ -247,6 +255,12 @@ namespace AssemblyLine.Tests
             expected.PunchCircles(2);
             Assert.True(ReadProduct(Path.Combine(Container("Assembly Line Level Data"), "101.Level")) == expected);
             Assert.Equal("102", Field<System.Text.StringBuilder>(editor, "LevelName").ToString());
+
+            // A failed write is told, and the number stays for the next try.
+            Directory.CreateDirectory(Path.Combine(Container("Assembly Line Level Data"), "102.Level"));
+            Press(Buttons.Y);
+            Assert.Contains("Save Failed", Out.ToString());
+            Assert.Equal("102", Field<System.Text.StringBuilder>(editor, "LevelName").ToString());
         });
 
         [Fact]
@@ -285,6 +299,15 @@ namespace AssemblyLine.Tests
             Assert.Equal(2, Field<int>(ScreenManager.screens.OfType<DeletingScreen>().Single(), "Total"));
             Until(() => Top == editor);
             Assert.Empty(Directory.GetFiles(levels));
+
+            // The Guide closes on a profile with no custom levels: the manager closes too.
+            WriteLevel("Assembly Line Level Data", "101.Level", Punched(1));
+            Press(Buttons.Start);
+            Choose(Active<InEditorMenu>(), "Manager");
+            File.Delete(Path.Combine(levels, "101.Level"));
+            Field(typeof(Player), "waitingForGuide", true);
+            Frames(1);
+            Assert.Same(editor, Top);
         });
 
         [Fact]

@@ -125,6 +125,8 @@ namespace AssemblyLine.Tests
             Product back = new Product();
             back.Read(Reader("End\nHole\nCentre\nRound\n0\nEnd\n"));
             Assert.True(p == back);
+            Assert.True(p != null);
+            Assert.False(null == back);
         }
 
         [Fact]
