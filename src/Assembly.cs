@@ -176,7 +176,7 @@ namespace AssemblyLine
                 int x, y;
                 x = (SelectedMachine % 6) * 120;
                 y = (SelectedMachine / 6) * 150;
-                Vector2 pos = new Vector2((float)x, (float)y);
+                Vector2 pos = new Vector2(x, y);
                 ScreenManager.spriteBatch.Draw(PictureManager.GetPicture("SelectMachine"), pos + assemblyPosition, Color.White);
             }
         }

@@ -75,7 +75,7 @@ namespace AssemblyLine
 
         public override void Draw(GameTime gameTime)
         {
-            AssemblyLineGame game = (AssemblyLineGame)ScreenManager.game;
+            Game game = ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
             Viewport view = game.GraphicsDevice.Viewport;
 

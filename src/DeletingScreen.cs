@@ -96,7 +96,7 @@ namespace AssemblyLine
             Managers.ScreenManager.spriteBatch.Begin();
 
             // draw the delete screen image
-            Microsoft.Xna.Framework.Graphics.Texture2D pic = Managers.PictureManager.GetPicture("DeleteImage");
+            Texture2D pic = Managers.PictureManager.GetPicture("DeleteImage");
             String loaded = sb.ToString();
             Vector2 picCenter = new Vector2(640, 360);
             picCenter.X -= pic.Width / 2;

@@ -443,7 +443,7 @@ namespace AssemblyLine
         {
             if (!DrawScreen)
                 return;
-            AssemblyLineGame game = (AssemblyLineGame)ScreenManager.game;
+            Game game = ScreenManager.game;
             SpriteBatch s = ScreenManager.spriteBatch;
             // The product must be rebuilt before its front and back textures are read, so the
             // preview matches the current machines.

@@ -605,7 +605,7 @@ namespace AssemblyLine
         /// <param name="gameTime"></param>
         public override void Draw(GameTime gameTime)
         {
-            AssemblyLineGame game = ((AssemblyLineGame)ScreenManager.game);
+            Game game = ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
             // The product is refreshed before the four textures are fetched, so both the preview
             // and the result view show the current state.

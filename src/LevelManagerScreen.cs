@@ -281,7 +281,7 @@ namespace AssemblyLine
             if (!DrawScreen)
                 return;
 
-            AssemblyLineGame game = (AssemblyLineGame)ScreenManager.game;
+            Game game = ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
 
             // The previews are drawn into their render targets before the clear, since switching

@@ -247,7 +247,7 @@ namespace AssemblyLine
 
         public override void Draw(GameTime gameTime)
         {
-            Game CurrentGame = (AssemblyLineGame) ScreenManager.game;
+            Game CurrentGame = ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
             CurrentGame.GraphicsDevice.Clear(Color.BlanchedAlmond);
             Vector2 StartPos = new Vector2(128, 136);

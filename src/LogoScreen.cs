@@ -67,7 +67,7 @@ namespace AssemblyLine
         }
         public override void Draw(GameTime gameTime)
         {
-            AssemblyLineGame game = (AssemblyLineGame)ScreenManager.game;
+            Game game = ScreenManager.game;
             SpriteBatch s = ScreenManager.spriteBatch;
             int width, height;
             width = game.GraphicsDevice.Viewport.Width;

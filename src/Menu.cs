@@ -142,7 +142,7 @@ namespace AssemblyLine
         /// </summary>
         public Menu()
         {
-            game = (AssemblyLineGame)Managers.ScreenManager.game;
+            game = Managers.ScreenManager.game;
             position = new Vector2(0, 0);
             Items = new List<MenuItem>();
             selectButton = -1;
@@ -155,7 +155,7 @@ namespace AssemblyLine
         /// </summary>
         public Menu(string TitleFontName, string ItemFontName)
         {
-            game = (AssemblyLineGame)Managers.ScreenManager.game;
+            game = Managers.ScreenManager.game;
             position = new Vector2(0, 0);
          
             fnt = game.Content.Load<SpriteFont>(ItemFontName);
@@ -395,7 +395,7 @@ namespace AssemblyLine
             if (!DrawScreen)
                 return;
 
-            Microsoft.Xna.Framework.Graphics.Texture2D pic = Managers.PictureManager.GetPicture("TrialScreen");
+            Texture2D pic = Managers.PictureManager.GetPicture("TrialScreen");
             Managers.ScreenManager.spriteBatch.Begin();
             Vector2 picSize = new Vector2(pic.Width, pic.Height);
             // Centers the picture on a fixed 1280x720 layout, not on the measured viewport.

@@ -241,16 +241,16 @@ namespace AssemblyLine
                     color.R = (byte)(select1.R + redShift * percent / 100.0f);
                     color.G = (byte)(select1.G + greenShift * percent / 100.0f);
                     color.B = (byte)(select1.B + blueShift * percent / 100.0f);
-                    color.A = (byte)255;
+                    color.A = 255;
                 }
                 else
                     color = nonSelect;
-                spriteBatch.DrawString(parent.ItemFont, text, new Vector2((float)x, (float)y), color);
+                spriteBatch.DrawString(parent.ItemFont, text, new Vector2(x, y), color);
             }
             else
             {
                 if (image != null)
-                    spriteBatch.Draw(image, new Vector2((float)imageX, (float)imageY), Color.White);
+                    spriteBatch.Draw(image, new Vector2(imageX, imageY), Color.White);
             }
         }
 

@@ -108,7 +108,7 @@ namespace AssemblyLine
             {
                 // Whichever pad presses Start becomes the current player. Every pad is checked, so
                 // a later pad pressing in the same frame wins.
-                for(PlayerIndex i = PlayerIndex.One; (int)i <= (int)PlayerIndex.Four; i++)
+                for(PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                     if (Managers.ScreenManager.inputManager.GPPressed(i, Buttons.Start))
                     {
                         Managers.ScreenManager.inputManager.CurrentPlayer = i;
@@ -170,7 +170,7 @@ namespace AssemblyLine
 
         public override void Draw(GameTime gameTime)
         {
-            Game game = (AssemblyLineGame)Managers.ScreenManager.game;
+            Game game = Managers.ScreenManager.game;
             SpriteBatch spriteBatch = Managers.ScreenManager.spriteBatch;
             assembly.UpdateProduct();
 

@@ -97,7 +97,7 @@ namespace AssemblyLine
         {
             Managers.ScreenManager.spriteBatch.Begin();
 
-            Microsoft.Xna.Framework.Graphics.Texture2D pic = Managers.PictureManager.GetPicture("UpdateImage");
+            Texture2D pic = Managers.PictureManager.GetPicture("UpdateImage");
             String loaded = sb.ToString();
             Vector2 picCenter = new Vector2(640, 360);
             picCenter.X -= pic.Width / 2;
