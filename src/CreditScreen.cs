@@ -77,11 +77,6 @@ namespace AssemblyLine
         {
             Game game = ScreenManager.game;
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
-            Viewport view = game.GraphicsDevice.Viewport;
-
-            int VWidth = view.Width;
-            int VHeight = game.GraphicsDevice.Viewport.Height;
-
             game.GraphicsDevice.Clear(Color.Aquamarine);
             spriteBatch.Begin();
             spriteBatch.Draw(Credits,pos, Color.FromNonPremultiplied(255,255,255,(int)(255*OpacityPercent/100)));

@@ -39,8 +39,7 @@ namespace AssemblyLine
             Current = 1;
 
             // start the level deleter
-            System.Threading.ThreadStart ts = new ThreadStart(UpdaterThread);
-            UpdateThread = new Thread(ts);
+            UpdateThread = new Thread(UpdaterThread);
             UpdateThread.Start();
         }
 
@@ -91,8 +90,6 @@ namespace AssemblyLine
 
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch renderer = Managers.ScreenManager.spriteBatch;
-
             Managers.ScreenManager.spriteBatch.Begin();
 
             // draw the delete screen image

@@ -452,9 +452,6 @@ namespace AssemblyLine
             Texture2D back = assembly.GetCurrentBack();
             game.GraphicsDevice.Clear(Color.Turquoise);
             s.Begin();
-            int width, height;
-            width = game.GraphicsDevice.Viewport.Width;
-            height = game.GraphicsDevice.Viewport.Height;
             #region Drawing Screen Info
             assembly.Draw();
             Vector2 tmpv;
@@ -479,13 +476,8 @@ namespace AssemblyLine
             tmpv.Y = tmpv.Y + 2;
             s.DrawString(fnt, "Next", tmpv, Color.White);
 
-            Vector2 AddVector;
-            AddVector = Vector2.Zero;
-            AddVector.X = 720 - fnt.MeasureString("Next").X - fnt.MeasureString("Next").X;
-            AddVector.X -= 64;
-            AddVector /= 5;
             // Horizontal spacing between the button hints along the bottom row.
-            AddVector.X = 125;
+            float hintSpacing = 125;
 
             tmpv.X = tsa.Left + 5;
             int ty;
@@ -501,35 +493,35 @@ namespace AssemblyLine
             tmpv.Y -= fnt.MeasureString("A").Y / 2;
             s.DrawString(fnt, "Previous", tmpv, Color.Black);
             tmpv.Y = ty;
-            tmpv.X += AddVector.X;
+            tmpv.X += hintSpacing;
             s.Draw(PictureManager.GetPicture("X"), tmpv, Color.White);
             tmpv.X += 32;
             tmpv.Y += 15;
             tmpv.Y -= fnt.MeasureString("A").Y / 2;
             s.DrawString(fnt, "Randomize", tmpv, Color.Black);
             tmpv.Y = ty;
-            tmpv.X += AddVector.X;
+            tmpv.X += hintSpacing;
             s.Draw(PictureManager.GetPicture("A"), tmpv, Color.White);
             tmpv.X += 32;
             tmpv.Y += 15;
             tmpv.Y -= fnt.MeasureString("A").Y / 2;
             s.DrawString(fnt, "Select", tmpv, Color.Black);
             tmpv.Y = ty;
-            tmpv.X += AddVector.X;
+            tmpv.X += hintSpacing;
             s.Draw(PictureManager.GetPicture("B"), tmpv, Color.White);
             tmpv.X += 32;
             tmpv.Y += 15;
             tmpv.Y -= fnt.MeasureString("A").Y / 2;
             s.DrawString(fnt, "Clear", tmpv, Color.Black);
             tmpv.Y = ty;
-            tmpv.X += AddVector.X;
+            tmpv.X += hintSpacing;
             s.Draw(PictureManager.GetPicture("Y"), tmpv, Color.White);
             tmpv.X += 32;
             tmpv.Y += 15;
             tmpv.Y -= fnt.MeasureString("A").Y / 2;
             s.DrawString(fnt, "Save", tmpv, Color.Black);
             tmpv.Y = ty;
-            tmpv.X += AddVector.X;
+            tmpv.X += hintSpacing;
             s.Draw(PictureManager.GetPicture("RTrigger"), tmpv, Color.White);
             tmpv.X += 32;
             tmpv.Y += 15;

@@ -373,8 +373,7 @@ namespace AssemblyLine
                     // gives 4, and both give 8. Each extra step is another assembly.Update with
                     // the same gameTime.
                     int NumUpdates = 1;
-                    GamePadTriggers tr = ScreenManager.inputManager.Triggers;
-                    if (tr.Left > 0.5)
+                    if (ScreenManager.inputManager.Triggers.Left > 0.5)
                     {
                         NumUpdates *= 2;
                     }
@@ -661,11 +660,7 @@ namespace AssemblyLine
                 pos.Y += 2;
                 spriteBatch.DrawString(fnt, "Next", pos, Color.White);
 
-                Vector2 joyPullXOffset = Vector2.Zero;
-                joyPullXOffset.X = 720 - fnt.MeasureString("Next").X - fnt.
-                    MeasureString("Next").X - 64;
-                joyPullXOffset /= 5;
-                joyPullXOffset.X = 125;
+                float hintSpacing = 125;
 
                 pos.X = SelectionMachinesPos.X;
                 int y = (int)SelectionMachinesPos.Y - PictureManager.
@@ -681,7 +676,7 @@ namespace AssemblyLine
                 spriteBatch.DrawString(fnt, "Previous", pos, Color.Black);
 
                 pos.Y = y;
-                pos.X += joyPullXOffset.X;
+                pos.X += hintSpacing;
                 spriteBatch.Draw(PictureManager.GetPicture("X"), pos,
                     Color.White);
                 pos.X += 32;
@@ -690,7 +685,7 @@ namespace AssemblyLine
                 spriteBatch.DrawString(fnt, "Run Line", pos, Color.Black);
 
                 pos.Y = y;
-                pos.X += joyPullXOffset.X;
+                pos.X += hintSpacing;
                 spriteBatch.Draw(PictureManager.GetPicture("A"), pos,
                     Color.White);
                 pos.X += 32;
@@ -699,7 +694,7 @@ namespace AssemblyLine
                 spriteBatch.DrawString(fnt, "Select", pos, Color.Black);
 
                 pos.Y = y;
-                pos.X += joyPullXOffset.X;
+                pos.X += hintSpacing;
                 spriteBatch.Draw(PictureManager.GetPicture("B"), pos,
                     Color.White);
                 pos.X += 32;
@@ -708,7 +703,7 @@ namespace AssemblyLine
                 spriteBatch.DrawString(fnt, "Clear", pos, Color.Black);
 
                 pos.Y = y;
-                pos.X += joyPullXOffset.X;
+                pos.X += hintSpacing;
                 spriteBatch.Draw(PictureManager.GetPicture("Back"), pos,
                     Color.White);
                 pos.X += 32;
@@ -717,7 +712,7 @@ namespace AssemblyLine
                 spriteBatch.DrawString(fnt, "Exit", pos, Color.Black);
 
                 pos.Y = y;
-                pos.X += joyPullXOffset.X;
+                pos.X += hintSpacing;
                 spriteBatch.Draw(PictureManager.GetPicture("RTrigger"), pos,
                     Color.White);
                 pos.X += 32;

@@ -357,9 +357,7 @@ namespace AssemblyLine
                 return 0;
             try
             {
-                int highest = 0;
-                highest = psd.GetFiles("Assembly Line", "*.Level").Count()+100;
-                return highest;
+                return psd.GetFiles("Assembly Line", "*.Level").Count()+100;
 
             }
             catch
@@ -382,9 +380,7 @@ namespace AssemblyLine
                 return 100;
             try
             {
-                int highest = 100;
-                highest = psd.GetFiles("Assembly Line Level Data", "*.Level").Count() + 100;
-                return highest;
+                return psd.GetFiles("Assembly Line Level Data", "*.Level").Count() + 100;
 
             }
             catch
@@ -407,8 +403,7 @@ namespace AssemblyLine
                 return null;
             try
             {
-                string[] list = psd.GetFiles("Assembly Line Level Data", "*.Level");
-                return list;
+                return psd.GetFiles("Assembly Line Level Data", "*.Level");
             }
             catch { return null; }
         }

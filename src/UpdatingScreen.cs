@@ -34,8 +34,7 @@ namespace AssemblyLine
             Current = 1;
 
             // start the level updater
-            System.Threading.ThreadStart ts = new ThreadStart(UpdaterThread);
-            UpdateThread = new Thread(ts);
+            UpdateThread = new Thread(UpdaterThread);
             UpdateThread.Start();
         }
 
