@@ -63,7 +63,7 @@ namespace AssemblyLine
         /// </summary>
         public void Initialize(Screen Previous)
         {
-            tsa = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            tsa = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             ContentManager Content = ScreenManager.game.Content;
             fnt = Content.Load<SpriteFont>("Fonts/KingRichard20");
             fntSmall = Content.Load<SpriteFont>("Fonts/DPadFont");
@@ -177,7 +177,7 @@ namespace AssemblyLine
         {
             if (!IsActive)
                 return;
-            Rectangle tsa = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle tsa = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(640.0f, tsa.Top + 25);
             // Deferred refresh after an UpdatingScreen: renumber once from the new highest level,
             // then clear the flag so it runs only once.
@@ -570,10 +570,10 @@ namespace AssemblyLine
             tmpv.X += (150 * SelectedMachine);
             s.Draw(PictureManager.GetPicture("SelectMachine"), tmpv, Color.White);
             {
-                Rectangle titleSafeRectangle = ScreenManager.graphManager.Viewport.TitleSafeArea;
+                Rectangle titleSafeRectangle = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
                 tmpv.X = titleSafeRectangle.Right - 10;
                 tmpv.X -= fnt.MeasureString("Level").X;
-                tmpv.Y = ScreenManager.graphManager.Viewport.TitleSafeArea.Bottom;
+                tmpv.Y = ScreenManager.graphicsDevice.Viewport.TitleSafeArea.Bottom;
                 tmpv.Y -= fnt.MeasureString("Level").Y * 4;
                 s.DrawString(fnt, "Level", tmpv, Color.White);
                 tmpv.Y += fnt.MeasureString("Level").Y;

@@ -114,7 +114,7 @@ namespace AssemblyLine
 
             // The title-safe area is read once here to place the assembly and the palette. Update
             // and Draw read it again where they need it.
-            tsa = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            tsa = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
 
             ContentManager content = ScreenManager.game.Content;
 
@@ -173,7 +173,7 @@ namespace AssemblyLine
                 return;
             }
 
-            Rectangle tsa = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle tsa = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(1280 / 2, (tsa.Top + 25));
 
             if (!Fading)
@@ -627,9 +627,9 @@ namespace AssemblyLine
             assembly.Draw();
             if (!assemblyRunning && !showingResult)
             {
-                Vector2 pos = new Vector2(ScreenManager.graphManager.Viewport.
+                Vector2 pos = new Vector2(ScreenManager.graphicsDevice.Viewport.
                     TitleSafeArea.Right - 134, 
-                        ScreenManager.graphManager.Viewport.TitleSafeArea.Top + 10);
+                        ScreenManager.graphicsDevice.Viewport.TitleSafeArea.Top + 10);
                 spriteBatch.Draw(PictureManager.GetPicture("Desired"),
                     pos,
                     Color.White);

@@ -139,7 +139,7 @@ namespace AssemblyLine
                 GoPrevious();
                 return;
             }
-            Rectangle bounds = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle bounds = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
 
             // Moves the music notification to just above the bottom of the title-safe area.
             MusicManager.NotifyPosition = new Vector2(640,bounds.Bottom - 25);

@@ -123,7 +123,7 @@ namespace AssemblyLine
             // dialog don't move the cursor.
             if (Guide.IsVisible)
                 return;
-            Rectangle Safe = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle Safe = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(640, Safe.Bottom - 25);
             if (HadUpdate)
             {

@@ -47,7 +47,7 @@ namespace AssemblyLine
         {
             if (!IsActive)
                 return;
-            Rectangle tsa = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle tsa = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(640.0f, tsa.Bottom - 25);
             if (Fading)
             {

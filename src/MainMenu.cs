@@ -69,7 +69,7 @@ namespace AssemblyLine
         {
             if(!IsActive)
                 return;
-            Rectangle Safe = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle Safe = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(640, Safe.Bottom - 25);
             // ExitWTrial is set only when Exit opened the trial offer. If the game was bought
             // while the offer was open, the pending exit is cancelled and the player stays in the
@@ -288,11 +288,11 @@ namespace AssemblyLine
         {
             base.Draw(gameTime);
             Vector2 PlayerNameStart;
-            Viewport ViewPort = ScreenManager.graphManager.Viewport;
+            Viewport ViewPort = ScreenManager.graphicsDevice.Viewport;
             Rectangle Safe = ViewPort.TitleSafeArea;
             // The player name is anchored to the bottom-right corner of the title-safe area. Its
             // measured size is then subtracted so the text ends at that corner.
-            PlayerNameStart = new Vector2(Safe.Right, ScreenManager.graphManager.Viewport.TitleSafeArea.Bottom);
+            PlayerNameStart = new Vector2(Safe.Right, ScreenManager.graphicsDevice.Viewport.TitleSafeArea.Bottom);
             PlayerNameStart -= ItemFont.MeasureString(Player.Name);
             ScreenManager.spriteBatch.Begin();
             ScreenManager.spriteBatch.DrawString(ItemFont, Player.Name, PlayerNameStart, Color.Yellow);

@@ -65,7 +65,7 @@ namespace AssemblyLine
             if (!IsActive)
                 return;
 
-            Rectangle safesize = Managers.ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle safesize = Managers.ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             Managers.MusicManager.NotifyPosition = new Vector2(640, safesize.Bottom - 25);
 
             assembly.Start();
@@ -100,7 +100,7 @@ namespace AssemblyLine
                 AnimFrame = ++AnimFrame % 4;
                 cumElapsed = 0;
                 TextPos += 2;
-                if ( TextPos > Managers.ScreenManager.graphManager.DisplayMode.Width )
+                if ( TextPos > Managers.ScreenManager.graphicsDevice.DisplayMode.Width )
                     TextPos = (int)(-fnt.MeasureString("Assembly Line").X);
             }
 
@@ -229,8 +229,8 @@ namespace AssemblyLine
                 else if (a > 255)
                     a = 255;
                 fadecolor.A = (byte)a;
-                width = Managers.ScreenManager.graphManager.Viewport.Width;
-                height = Managers.ScreenManager.graphManager.Viewport.Height;
+                width = Managers.ScreenManager.graphicsDevice.Viewport.Width;
+                height = Managers.ScreenManager.graphicsDevice.Viewport.Height;
                 spriteBatch.Draw(Managers.PictureManager.GetPicture("Fade"), new Rectangle(0, 0, width, height), fadecolor);
             }
             spriteBatch.End();

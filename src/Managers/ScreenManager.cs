@@ -13,7 +13,7 @@ namespace Managers
         public static Game game;
         public static SpriteBatch spriteBatch;
         public static InputManager inputManager;
-        public static GraphicsDevice graphManager;
+        public static GraphicsDevice graphicsDevice;
         /// <summary>
         /// While false, RemoveScreen leaves the screen where it is.
         /// </summary>
@@ -23,7 +23,7 @@ namespace Managers
 
         public static void Initialize(GraphicsDevice device, InputManager input, Game theGame)
         {
-            graphManager = device;
+            graphicsDevice = device;
             inputManager = input;
             game = theGame;
             spriteBatch = new SpriteBatch(device);
