@@ -75,13 +75,13 @@ namespace AssemblyLine
             DrawScreen = true;
             IsActive = true;
 
-            Vector2 tmpv = SelectionMachinesPos;
+            Vector2 pos = SelectionMachinesPos;
             for (int i = 0; i < 6; i++)
             {
                 machines[i] = new Machine(assembly);
-                machines[i].Position = tmpv;
+                machines[i].Position = pos;
                 machines[i].State = Machine.MachineState.Idle;
-                tmpv.X += 150.0f;
+                pos.X += 150.0f;
             }
             machines[0].Type = Machine.MachineType.Drill;
             machines[0].TypeDrill = Machine.DrillType.Round;
@@ -350,7 +350,7 @@ namespace AssemblyLine
         /// </summary>
         private void MachineDown()
         {
-            int tmpi;
+            int angle;
             switch (machines[SelectedMachine].Type)
             {
                 case Machine.MachineType.Drill:
@@ -359,11 +359,11 @@ namespace AssemblyLine
                         machines[SelectedMachine].NumDrillHoles = 3;
                     break;
                 case Machine.MachineType.Rotator:
-                    tmpi = (int)machines[SelectedMachine].RotateAngle;
-                    tmpi--;
-                    if (tmpi == -1)
-                        tmpi = 6;
-                    machines[SelectedMachine].RotateAngle = (Machine.RotatorAngle)tmpi;
+                    angle = (int)machines[SelectedMachine].RotateAngle;
+                    angle--;
+                    if (angle == -1)
+                        angle = 6;
+                    machines[SelectedMachine].RotateAngle = (Machine.RotatorAngle)angle;
                     break;
                 default:
                     return;
@@ -375,29 +375,29 @@ namespace AssemblyLine
         /// </summary>
         private void MachineRight()
         {
-            int tmpi;
+            int type;
             switch (machines[SelectedMachine].Type)
             {
                 case Machine.MachineType.Drill:
-                    tmpi = (int)machines[SelectedMachine].TypeDrill ;
-                    tmpi++;
-                    if (tmpi > 2)
-                        tmpi = 0;
-                    machines[SelectedMachine].TypeDrill = (Machine.DrillType)tmpi;
+                    type = (int)machines[SelectedMachine].TypeDrill ;
+                    type++;
+                    if (type > 2)
+                        type = 0;
+                    machines[SelectedMachine].TypeDrill = (Machine.DrillType)type;
                     break;
                 case Machine.MachineType.Laser:
-                    tmpi = (int)machines[SelectedMachine].TypeLaser;
-                    tmpi++;
-                    if (tmpi > 3)
-                        tmpi = 1;
-                    machines[SelectedMachine].TypeLaser = (Machine.LaserType)tmpi;
+                    type = (int)machines[SelectedMachine].TypeLaser;
+                    type++;
+                    if (type > 3)
+                        type = 1;
+                    machines[SelectedMachine].TypeLaser = (Machine.LaserType)type;
                     break;
                 case Machine.MachineType.Painter:
-                    tmpi = (int)machines[SelectedMachine].ColorPaint;
-                    tmpi++;
-                    if (tmpi > 3)
-                        tmpi = 1;
-                    machines[SelectedMachine].ColorPaint = (Machine.PaintColor)tmpi;
+                    type = (int)machines[SelectedMachine].ColorPaint;
+                    type++;
+                    if (type > 3)
+                        type = 1;
+                    machines[SelectedMachine].ColorPaint = (Machine.PaintColor)type;
                     break;
                 default:
                     return;
@@ -408,29 +408,29 @@ namespace AssemblyLine
         /// </summary>
         private void MachineLeft()
         {
-            int tmpi;
+            int type;
             switch (machines[SelectedMachine].Type)
             {
                 case Machine.MachineType.Drill:
-                    tmpi = (int)machines[SelectedMachine].TypeDrill;
-                    tmpi--;
-                    if (tmpi < 0)
-                        tmpi = 2;
-                    machines[SelectedMachine].TypeDrill = (Machine.DrillType)tmpi;
+                    type = (int)machines[SelectedMachine].TypeDrill;
+                    type--;
+                    if (type < 0)
+                        type = 2;
+                    machines[SelectedMachine].TypeDrill = (Machine.DrillType)type;
                     break;
                 case Machine.MachineType.Laser:
-                    tmpi = (int)machines[SelectedMachine].TypeLaser;
-                    tmpi--;
-                    if (tmpi < 1)
-                        tmpi = 3;
-                    machines[SelectedMachine].TypeLaser = (Machine.LaserType)tmpi;
+                    type = (int)machines[SelectedMachine].TypeLaser;
+                    type--;
+                    if (type < 1)
+                        type = 3;
+                    machines[SelectedMachine].TypeLaser = (Machine.LaserType)type;
                     break;
                 case Machine.MachineType.Painter:
-                    tmpi = (int)machines[SelectedMachine].ColorPaint;
-                    tmpi--;
-                    if (tmpi < 1)
-                        tmpi = 3;
-                    machines[SelectedMachine].ColorPaint = (Machine.PaintColor)tmpi;
+                    type = (int)machines[SelectedMachine].ColorPaint;
+                    type--;
+                    if (type < 1)
+                        type = 3;
+                    machines[SelectedMachine].ColorPaint = (Machine.PaintColor)type;
                     break;
                 default:
                     return;
@@ -454,109 +454,106 @@ namespace AssemblyLine
             s.Begin();
             #region Drawing Screen Info
             assembly.Draw();
-            Vector2 tmpv;
             // Preview panel in the top right corner. The front image is drawn inside the frame,
             // and the back image is drawn 140 pixels below it.
-            tmpv = new Vector2(tsa.Right - 134, tsa.Top + 10);
-            s.Draw(PictureManager.GetPicture("Current"), tmpv, Color.White);
-            tmpv += new Vector2(3, 18);
-            s.Draw(front, tmpv, Color.White);
-            tmpv.Y += 140;
-            s.Draw(back, tmpv, Color.White);
-            tmpv.X = 280.0f;
-            tmpv.Y = assembly.Position.Y + 300;
-            s.Draw(PictureManager.GetPicture("LBumper"), tmpv, Color.White);
-            tmpv.X = tmpv.X + PictureManager.GetPicture("LBumper").Width + 2;
-            tmpv.Y = tmpv.Y + 2;
-            s.DrawString(fnt, "Previous", tmpv, Color.White);
-            tmpv.X = 1000 - fnt.MeasureString("Next").X - PictureManager.GetPicture("RBumper").Width;
-            tmpv.Y = assembly.Position.Y + 300;
-            s.Draw(PictureManager.GetPicture("RBumper"), tmpv, Color.White);
-            tmpv.X = tmpv.X + PictureManager.GetPicture("RBumper").Width + 2;
-            tmpv.Y = tmpv.Y + 2;
-            s.DrawString(fnt, "Next", tmpv, Color.White);
+            Vector2 pos = new Vector2(tsa.Right - 134, tsa.Top + 10);
+            s.Draw(PictureManager.GetPicture("Current"), pos, Color.White);
+            pos += new Vector2(3, 18);
+            s.Draw(front, pos, Color.White);
+            pos.Y += 140;
+            s.Draw(back, pos, Color.White);
+            pos.X = 280.0f;
+            pos.Y = assembly.Position.Y + 300;
+            s.Draw(PictureManager.GetPicture("LBumper"), pos, Color.White);
+            pos.X = pos.X + PictureManager.GetPicture("LBumper").Width + 2;
+            pos.Y = pos.Y + 2;
+            s.DrawString(fnt, "Previous", pos, Color.White);
+            pos.X = 1000 - fnt.MeasureString("Next").X - PictureManager.GetPicture("RBumper").Width;
+            pos.Y = assembly.Position.Y + 300;
+            s.Draw(PictureManager.GetPicture("RBumper"), pos, Color.White);
+            pos.X = pos.X + PictureManager.GetPicture("RBumper").Width + 2;
+            pos.Y = pos.Y + 2;
+            s.DrawString(fnt, "Next", pos, Color.White);
 
             // Horizontal spacing between the button hints along the bottom row.
             float hintSpacing = 125;
 
-            tmpv.X = tsa.Left + 5;
-            int ty;
+            pos.X = tsa.Left + 5;
             // The hint row sits directly above the machine row, which starts 150 pixels above the
             // bottom of the title-safe area.
-            ty = tsa.Bottom - 150 - PictureManager.GetPicture("RTrigger").Height;
-            tmpv.Y = ty;
-            s.Draw(PictureManager.GetPicture("LTrigger"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
+            int y = tsa.Bottom - 150 - PictureManager.GetPicture("RTrigger").Height;
+            pos.Y = y;
+            s.Draw(PictureManager.GetPicture("LTrigger"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
             // Centres the text on the 30-pixel-high button icon. The icon's middle is 15 pixels
             // down, and half the text height is taken off.
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Previous", tmpv, Color.Black);
-            tmpv.Y = ty;
-            tmpv.X += hintSpacing;
-            s.Draw(PictureManager.GetPicture("X"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Randomize", tmpv, Color.Black);
-            tmpv.Y = ty;
-            tmpv.X += hintSpacing;
-            s.Draw(PictureManager.GetPicture("A"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Select", tmpv, Color.Black);
-            tmpv.Y = ty;
-            tmpv.X += hintSpacing;
-            s.Draw(PictureManager.GetPicture("B"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Clear", tmpv, Color.Black);
-            tmpv.Y = ty;
-            tmpv.X += hintSpacing;
-            s.Draw(PictureManager.GetPicture("Y"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Save", tmpv, Color.Black);
-            tmpv.Y = ty;
-            tmpv.X += hintSpacing;
-            s.Draw(PictureManager.GetPicture("RTrigger"), tmpv, Color.White);
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= fnt.MeasureString("A").Y / 2;
-            s.DrawString(fnt, "Next", tmpv, Color.Black);
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Previous", pos, Color.Black);
+            pos.Y = y;
+            pos.X += hintSpacing;
+            s.Draw(PictureManager.GetPicture("X"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Randomize", pos, Color.Black);
+            pos.Y = y;
+            pos.X += hintSpacing;
+            s.Draw(PictureManager.GetPicture("A"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Select", pos, Color.Black);
+            pos.Y = y;
+            pos.X += hintSpacing;
+            s.Draw(PictureManager.GetPicture("B"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Clear", pos, Color.Black);
+            pos.Y = y;
+            pos.X += hintSpacing;
+            s.Draw(PictureManager.GetPicture("Y"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Save", pos, Color.Black);
+            pos.Y = y;
+            pos.X += hintSpacing;
+            s.Draw(PictureManager.GetPicture("RTrigger"), pos, Color.White);
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= fnt.MeasureString("A").Y / 2;
+            s.DrawString(fnt, "Next", pos, Color.Black);
 
-            tmpv.X = 625;
+            pos.X = 625;
             // The D-pad icon sits above the hint row, leaving room for one line of small text
             // between them. Its four labels are placed around a 32-pixel icon with its centre at
             // 15.
-            tmpv.Y = ty - fntSmall.MeasureString("A").Y - PictureManager.GetPicture("DPad").Height;
-            s.Draw(PictureManager.GetPicture("DPad"), tmpv, Color.White);
-            Vector2 DPadOrigin;
-            DPadOrigin = tmpv;
-            tmpv.X += 15;
-            tmpv.X -= (fntSmall.MeasureString("Increase #").X / 2);
-            tmpv.Y -= (fntSmall.MeasureString("A").Y);
-            s.DrawString(fntSmall, "Increase #", tmpv, Color.Black);
+            pos.Y = y - fntSmall.MeasureString("A").Y - PictureManager.GetPicture("DPad").Height;
+            s.Draw(PictureManager.GetPicture("DPad"), pos, Color.White);
+            Vector2 DPadOrigin = pos;
+            pos.X += 15;
+            pos.X -= (fntSmall.MeasureString("Increase #").X / 2);
+            pos.Y -= (fntSmall.MeasureString("A").Y);
+            s.DrawString(fntSmall, "Increase #", pos, Color.Black);
 
-            tmpv = DPadOrigin;
-            tmpv.Y += 15;
-            tmpv.X -= (fntSmall.MeasureString("Previous Type").X + 2);
-            tmpv.Y -= (fntSmall.MeasureString("A").Y / 2);
-            s.DrawString(fntSmall, "Previous Type", tmpv, Color.Black);
-            tmpv = DPadOrigin;
-            tmpv.X += 32;
-            tmpv.Y += 15;
-            tmpv.Y -= (fntSmall.MeasureString("A").Y / 2);
-            s.DrawString(fntSmall, "Next Type", tmpv, Color.Black);
+            pos = DPadOrigin;
+            pos.Y += 15;
+            pos.X -= (fntSmall.MeasureString("Previous Type").X + 2);
+            pos.Y -= (fntSmall.MeasureString("A").Y / 2);
+            s.DrawString(fntSmall, "Previous Type", pos, Color.Black);
+            pos = DPadOrigin;
+            pos.X += 32;
+            pos.Y += 15;
+            pos.Y -= (fntSmall.MeasureString("A").Y / 2);
+            s.DrawString(fntSmall, "Next Type", pos, Color.Black);
 
-            tmpv = DPadOrigin;
-            tmpv.Y += 32;
-            tmpv.X += 15;
-            tmpv.X -= (fntSmall.MeasureString("Decrease #").X / 2);
-            s.DrawString(fntSmall, "Decrease #", tmpv, Color.Black);
+            pos = DPadOrigin;
+            pos.Y += 32;
+            pos.X += 15;
+            pos.X -= (fntSmall.MeasureString("Decrease #").X / 2);
+            s.DrawString(fntSmall, "Decrease #", pos, Color.Black);
 
             for (int i = 0; i < 6; i++)
             {
@@ -564,23 +561,23 @@ namespace AssemblyLine
                 if (machines[i].IsLocked())
                     machines[i].DrawLock(Vector2.Zero);
             }
-            tmpv = SelectionMachinesPos;
+            pos = SelectionMachinesPos;
             // The selection frame follows the same 150-pixel spacing used when the machines were
             // positioned.
-            tmpv.X += (150 * SelectedMachine);
-            s.Draw(PictureManager.GetPicture("SelectMachine"), tmpv, Color.White);
+            pos.X += (150 * SelectedMachine);
+            s.Draw(PictureManager.GetPicture("SelectMachine"), pos, Color.White);
             {
                 Rectangle titleSafeRectangle = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
-                tmpv.X = titleSafeRectangle.Right - 10;
-                tmpv.X -= fnt.MeasureString("Level").X;
-                tmpv.Y = ScreenManager.graphicsDevice.Viewport.TitleSafeArea.Bottom;
-                tmpv.Y -= fnt.MeasureString("Level").Y * 4;
-                s.DrawString(fnt, "Level", tmpv, Color.White);
-                tmpv.Y += fnt.MeasureString("Level").Y;
+                pos.X = titleSafeRectangle.Right - 10;
+                pos.X -= fnt.MeasureString("Level").X;
+                pos.Y = ScreenManager.graphicsDevice.Viewport.TitleSafeArea.Bottom;
+                pos.Y -= fnt.MeasureString("Level").Y * 4;
+                s.DrawString(fnt, "Level", pos, Color.White);
+                pos.Y += fnt.MeasureString("Level").Y;
                 // Centres the level number under the word "Level".
-                tmpv.X += fnt.MeasureString("Level").X / 2.0f;
-                tmpv.X -= fnt.MeasureString(LevelName.ToString()).X / 2.0f;
-                s.DrawString(fnt, LevelName.ToString(), tmpv, Color.White);
+                pos.X += fnt.MeasureString("Level").X / 2.0f;
+                pos.X -= fnt.MeasureString(LevelName.ToString()).X / 2.0f;
+                s.DrawString(fnt, LevelName.ToString(), pos, Color.White);
             }
             #endregion
             s.End();
