@@ -198,14 +198,14 @@ namespace AssemblyLine
                 // The file gives a count of machines, which must be at most 12 or indexing throws.
                 // That error, like a bad count, is caught and reported as false, which can leave
                 // the machines partly loaded.
-                for (int command = 0; command < count; command++)
+                for (int machineNum = 0; machineNum < count; machineNum++)
                 {
 
-                    machines[command].ReadMachine(reader);
+                    machines[machineNum].ReadMachine(reader);
                 }
-                for (int command = count; command < 12; command++)
+                for (int machineNum = count; machineNum < 12; machineNum++)
                 {
-                    machines[command].Type = Machine.MachineType.Conveyor;
+                    machines[machineNum].Type = Machine.MachineType.Conveyor;
                 }
                 reader.Close();
 

@@ -21,7 +21,7 @@ namespace AssemblyLine
         private SpriteFont Fnt;
         private int Total;
         private int Current;
-        private Thread UpdateThread;
+        private Thread DeleteThread;
 
         Assembly assembly = new Assembly();
         StringBuilder sb = new StringBuilder(20);
@@ -39,11 +39,11 @@ namespace AssemblyLine
             Current = 1;
 
             // start the level deleter
-            UpdateThread = new Thread(UpdaterThread);
-            UpdateThread.Start();
+            DeleteThread = new Thread(DeleterThread);
+            DeleteThread.Start();
         }
 
-        public void UpdaterThread()
+        public void DeleterThread()
         {
             // load the level names
             string[] Levels = Player.GetLevelList();

@@ -614,13 +614,13 @@ namespace AssemblyLine
             Texture2D desiredBack = assembly.GetDesiredBack();
             Texture2D currentFront = assembly.GetCurrentFront();
             Texture2D currentBack = assembly.GetCurrentBack();
-            int ColumnWidth = 0;
+            int ScreenWidth = 0;
 
             //Actual Drawing Code
             game.GraphicsDevice.Clear(Color.Turquoise);
 
             spriteBatch.Begin();
-            ColumnWidth = game.GraphicsDevice.Viewport.Width;
+            ScreenWidth = game.GraphicsDevice.Viewport.Width;
             ScreenHeight = game.GraphicsDevice.Viewport.Height;
             // The slot highlight is hidden while the line runs.
             assembly.DrawSelected = !assembly.Running;
@@ -822,7 +822,7 @@ namespace AssemblyLine
                     // The result panel is offset from the viewport centre by 332 and 200. The
                     // desired product is drawn at panel x 20 and the actual one at x 518, with
                     // front at y 64 and back at y 204.
-                    Vector2 pos = new Vector2((ColumnWidth / 2) - 332,
+                    Vector2 pos = new Vector2((ScreenWidth / 2) - 332,
                         (ScreenHeight / 2) - 200);
                     spriteBatch.Draw(resultPic, pos, Color.White);
                     spriteBatch.Draw(currentFront, pos + new Vector2(518, 64),

@@ -25,12 +25,12 @@ namespace AssemblyLine {
 			this.SelectColor1 = Color.Red;
 			this.SelectColor2 = Color.Yellow;
 			this.NonSelectColor = Color.Navy;
-			int Height = 300;
+			int Y = 300;
 			for (int i = 0; i < 4; i++) {
 				// Centres each label on x = 640; a label 200 pixels wide starts at 540.
-				int Pos = 640 - (int)(ItemFont.MeasureString(InGameMenu.Items[i]).X/2);
-				AddItem(InGameMenu.Names[i], InGameMenu.Items[i], InGameMenu.Up[i], InGameMenu.Down[i], "", "", Pos, Height);
-				Height += 35;
+				int X = 640 - (int)(ItemFont.MeasureString(InGameMenu.Items[i]).X/2);
+				AddItem(InGameMenu.Names[i], InGameMenu.Items[i], InGameMenu.Up[i], InGameMenu.Down[i], "", "", X, Y);
+				Y += 35;
 			}
 			
 			base.SetSelected("Return");

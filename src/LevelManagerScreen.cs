@@ -114,9 +114,9 @@ namespace AssemblyLine
 
         private void DeleteAll()
         {
-            DeletingScreen dum = new DeletingScreen();
-            dum.Initialize(this);
-            ScreenManager.AddScreen(dum);
+            DeletingScreen deletingScreen = new DeletingScreen();
+            deletingScreen.Initialize(this);
+            ScreenManager.AddScreen(deletingScreen);
             
             // Update sees this flag after the deleting screen closes and then leaves this screen
             // as well.
@@ -286,18 +286,18 @@ namespace AssemblyLine
 
             // The previews are drawn into their render targets before the clear, since switching
             // back to the back buffer discards what was drawn on it.
-            Texture2D desiredPic = assembly.GetDesiredFront();
-            Texture2D currentPic = assembly.GetDesiredBack();
+            Texture2D frontPic = assembly.GetDesiredFront();
+            Texture2D backPic = assembly.GetDesiredBack();
 
             game.GraphicsDevice.Clear(Color.BlanchedAlmond);
 
             Vector2 pos = new Vector2(128.0f, 136.0f);
             Vector2 diff;
 
-            Vector2 assemblyPos = new Vector2(1024f, 200f);
+            Vector2 previewPos = new Vector2(1024f, 200f);
 
-            Vector2 oldPos = new Vector2(3.0f, 158.0f);
-            Vector2 newPos = new Vector2(3.0f, 18.0f);
+            Vector2 backOffset = new Vector2(3.0f, 158.0f);
+            Vector2 frontOffset = new Vector2(3.0f, 18.0f);
 
             int i = 0;
             int l = UpperLeft;
@@ -365,9 +365,9 @@ namespace AssemblyLine
             pos.Y = (int)pos.Y;
             spriteBatch.DrawString(fnt, str, pos, Color.Red);
 
-            spriteBatch.Draw(PictureManager.GetPicture("Desired"), assemblyPos, Color.White);
-            spriteBatch.Draw(desiredPic, assemblyPos + newPos, Color.White);
-            spriteBatch.Draw(currentPic, assemblyPos + oldPos, Color.White);
+            spriteBatch.Draw(PictureManager.GetPicture("Desired"), previewPos, Color.White);
+            spriteBatch.Draw(frontPic, previewPos + frontOffset, Color.White);
+            spriteBatch.Draw(backPic, previewPos + backOffset, Color.White);
 
             spriteBatch.End();
         }

@@ -157,15 +157,15 @@ namespace AssemblyLine
                 if (levelNum <= Player.HighestLevel)
                 {
                     SoundManager.PlaySound("Click");
-                    GameScreen Game = new GameScreen();
-                    Game.Initialize();
-                    Game.LevelNum = levelNum;
-                    Game.PreviousScreen = this;
-                    Game.IsActive = true;
-                    Game.DrawScreen = true;
+                    GameScreen gameScreen = new GameScreen();
+                    gameScreen.Initialize();
+                    gameScreen.LevelNum = levelNum;
+                    gameScreen.PreviousScreen = this;
+                    gameScreen.IsActive = true;
+                    gameScreen.DrawScreen = true;
                     IsActive = false;
                     DrawScreen = false;
-                    ScreenManager.AddScreen(Game);
+                    ScreenManager.AddScreen(gameScreen);
                 }
             }
             if (inputManager.GPPressed(Buttons.B))
