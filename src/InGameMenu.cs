@@ -26,7 +26,7 @@ namespace AssemblyLine {
 			this.SelectColor2 = Color.Yellow;
 			this.NonSelectColor = Color.Navy;
 			int Y = 300;
-			for (int i = 0; i < 4; i++) {
+			for (int i = 0; i < InGameMenu.Items.Length; i++) {
 				// Centres each label on x = 640; a label 200 pixels wide starts at 540.
 				int X = 640 - (int)(ItemFont.MeasureString(InGameMenu.Items[i]).X/2);
 				AddItem(InGameMenu.Names[i], InGameMenu.Items[i], InGameMenu.Up[i], InGameMenu.Down[i], "", "", X, Y);

@@ -45,7 +45,7 @@ namespace AssemblyLine
         {
             int X;
             int Y = 300;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Items.Length; i++)
             {
                 // Centres each label on 640 using half its measured width. A label 200 wide starts
                 // at x = 540.

@@ -477,13 +477,13 @@ namespace AssemblyLine
 
             switch (Selected.Name)
             {
-                case ("Return"):
+                case "Return":
                     PreviousScreen.IsActive = true;
                     IsActive = false;
                     DrawScreen = false;
                     Managers.ScreenManager.RemoveScreen(this);
                     break;
-                case ("Manager"):
+                case "Manager":
                     LevelManagerScreen managerScreen = new LevelManagerScreen();
                     Managers.ScreenManager.AddScreen(managerScreen);
                     // The screen is added before Initialize, so on failure it has to be removed
@@ -507,7 +507,7 @@ namespace AssemblyLine
                         Managers.ScreenManager.RemoveScreen(this);
                     }
                     break;
-                case ("Menu"):
+                case "Menu":
                     // Exit removes both this menu and the editor, then reactivates the screen
                     // beneath the editor.
                     Managers.Screen Editor = PreviousScreen;

@@ -11,7 +11,7 @@ namespace AssemblyLine
             // unflipped target. A null operand equals only another null.
             if (P1 is null || P2 is null)
                 return P1 is null && P2 is null;
-            return P1.Sides[0] == P2.Sides[0] && P1.Sides[1] == P2.Sides[1]; ;
+            return P1.Sides[0] == P2.Sides[0] && P1.Sides[1] == P2.Sides[1];
         }
 
         public override bool Equals(object obj)
