@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Managers;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using Color = Microsoft.Xna.Framework.Color;
 
 namespace AssemblyLine
 {

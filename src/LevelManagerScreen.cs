@@ -1,15 +1,11 @@
 using System.Linq;
 using System.Text;
-using Assembly = AssemblyLine.Assembly;
-using Product = AssemblyLine.Product;
-using Machine = AssemblyLine.Machine;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Managers;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using Color = Microsoft.Xna.Framework.Color;
 
 namespace AssemblyLine
 {
