@@ -236,9 +236,11 @@ namespace AssemblyLine
                     }
                     catch
                     {
-                        Guide.BeginShowMessageBox(ScreenManager.inputManager.CurrentPlayer, "Save Failed",
-                                                  "The level could not be saved.", new[] { "OK" }, 0,
-                                                  MessageBoxIcon.Error, null, null);
+                        // Only one Guide dialog can be open at a time, as in the main menu's editor lock.
+                        if (!Guide.IsVisible)
+                            Guide.BeginShowMessageBox(ScreenManager.inputManager.CurrentPlayer, "Save Failed",
+                                                      "The level could not be saved.", new[] { "OK" }, 0,
+                                                      MessageBoxIcon.Error, null, null);
                     }
                 }
 
